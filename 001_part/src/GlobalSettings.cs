@@ -1,5 +1,7 @@
 using System;
 
+namespace GlobalSettings;
+
 public enum ENEXOrozpoznajKhPo { Symbol, Nazwa, Ulica, NIP, NIPUE };
 public enum EGTrozpoznajKhPo { Symbol, Nazwa, Ulica, NIP, Email };
 public enum ENEXOrozpoznajTwPo { Symbol, NazwaTowaru, KodKreskowyPodstJM, SymbolDostawcy };
@@ -18,7 +20,7 @@ public enum ErodzajInfo { Naglowek, Towar, Klient, Pozycja, Blad, NaglowekBezKol
 
 public enum EskutekMagazynowy { Wywolaj, Wycofaj};
 
-public enum EtypDokumentu { Faktura_Zakupu, Faktura_VAT_Sprzedazy, Faktura_ProForma};
+public enum EtypDokumentu { Faktura_Zakupu, Faktura_VAT_Sprzedazy, Faktura_ProForma, Zamowienie_Klienta, Paragon, Paragon_Imienny, WZ, WZ_VAT };
 
 /// <summary>
 /// Static settings shared by the whole import; every field is process-wide, so a change made for

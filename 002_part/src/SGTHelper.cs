@@ -48,7 +48,7 @@ public static class SGTHelper
 		switch(klucz)
 		{
 			// The "by town" key actually matches the street of the main address (adr_TypAdresu=1).
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgMiejscowosc:
+			case EGTrozpoznajKhPo.Ulica:
 				if (preKontrahent.Ulica != null && preKontrahent.Ulica != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -78,7 +78,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNumer:
+			case EGTrozpoznajKhPo.Symbol:
 				if (preKontrahent.Symbol != null && preKontrahent.Symbol != "")
 				{
 					if (khManager.Istnieje(preKontrahent.Symbol))
@@ -92,7 +92,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNIP:
+			case EGTrozpoznajKhPo.NIP:
 				if (preKontrahent.NIP != null && preKontrahent.NIP != "")
 				{
 					if (khManager.Istnieje(preKontrahent.NIP))
@@ -106,7 +106,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNazwa:
+			case EGTrozpoznajKhPo.Nazwa:
 				if (preKontrahent.Nazwa != null && preKontrahent.Nazwa != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -148,7 +148,7 @@ public static class SGTHelper
 
 		switch (klucz)
 		{
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgMiejscowosc:
+			case EGTrozpoznajKhPo.Ulica:
 				if (wartosc != null && wartosc != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -176,7 +176,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNumer:
+			case EGTrozpoznajKhPo.Symbol:
 				if (wartosc != null && wartosc != "")
 				{
 					if (khManager.Istnieje(wartosc))
@@ -190,7 +190,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNIP:
+			case EGTrozpoznajKhPo.NIP:
 				if (wartosc != null && wartosc != "")
 				{
 					if (khManager.IstniejeWg(wartosc, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
@@ -204,7 +204,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNazwa:
+			case EGTrozpoznajKhPo.Nazwa:
 				if (wartosc != null && wartosc != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -406,7 +406,7 @@ public static class SGTHelper
 
 		switch (klucz)
 		{
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgMiejscowosc:
+			case EGTrozpoznajKhPo.Ulica:
 				if (preKontrahent.Ulica != null && preKontrahent.Ulica != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -434,7 +434,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNumer:
+			case EGTrozpoznajKhPo.Symbol:
 				if (preKontrahent.Symbol != null && preKontrahent.Symbol != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -462,7 +462,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNIP:
+			case EGTrozpoznajKhPo.NIP:
 				// The names are reversed: the second variable holds the NIP with spaces and dashes
 				// removed. It is tried only after the exact form fails. This line runs before the
 				// empty check, so a null NIP throws a NullReferenceException here instead of the
@@ -491,7 +491,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNazwa:
+			case EGTrozpoznajKhPo.Nazwa:
 				if (preKontrahent.Nazwa != null && preKontrahent.Nazwa != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -533,7 +533,7 @@ public static class SGTHelper
 
 		switch (klucz)
 		{
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgMiejscowosc:
+			case EGTrozpoznajKhPo.Ulica:
 				if (wartosc != null && wartosc != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -560,7 +560,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNumer:
+			case EGTrozpoznajKhPo.Symbol:
 				if (wartosc != null && wartosc != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -587,7 +587,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNIP:
+			case EGTrozpoznajKhPo.NIP:
 				if (wartosc != null && wartosc != "")
 				{
 					if (khManager.IstniejeWg(wartosc, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
@@ -603,7 +603,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgNazwa:
+			case EGTrozpoznajKhPo.Nazwa:
 				if (wartosc != null && wartosc != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -630,7 +630,7 @@ public static class SGTHelper
 					throw new System.SystemException("Puste pole Kh Nazwa");
 				}
 				break;
-			case EGTrozpoznajKhPo.gtaTrozpoznajKhWgEmail:
+			case EGTrozpoznajKhPo.Email:
 				if (wartosc != null && wartosc != "")
 				{
 					ADODB.Recordset rs = new ADODB.Recordset();
@@ -788,7 +788,7 @@ public static class SGTHelper
 
 		switch ((EGTrozpoznajTwPo)UstawieniaImportu.RozpoznajTwPo_GT)
 		{
-			case EGTrozpoznajTwPo.gtaTrozpoznajTwPoSymbolu:
+			case EGTrozpoznajTwPo.Symbol:
 				if (preTowar.Symbol != null && preTowar.Symbol != "")
 				{
 					// Symbols over 20 characters are rejected before the lookup.
@@ -807,7 +807,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajTwPo.gtaTrozpoznajTwPoNazwie:
+			case EGTrozpoznajTwPo.NazwaTowaru:
 				if (preTowar.Nazwa != null && preTowar.Nazwa != "")
 				{
 					string nazwa = preTowar.Nazwa.Replace("'", "''");
@@ -839,7 +839,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajTwPo.gtaTrozpoznajTwPoKodzieKreskowym:
+			case EGTrozpoznajTwPo.KodKreskowy:
 				if (preTowar.KodKreskowy != null && preTowar.KodKreskowy != "")
 				{
 					if (twManager.Istnieje(preTowar.KodKreskowy))
@@ -853,7 +853,7 @@ public static class SGTHelper
 				}
 				break;
 
-			case EGTrozpoznajTwPo.gtaTrozpoznajTwPoSymboluDostawcy:
+			case EGTrozpoznajTwPo.SymbolDostawcy:
 				if (preTowar.SymbolDostawcy != null && preTowar.SymbolDostawcy != "")
 				{
 					string symbolDostawcy = preTowar.SymbolDostawcy.Replace("'", "''");
@@ -900,7 +900,7 @@ public static class SGTHelper
 		{
 			switch (klucz)
 			{
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoSymbolu:
+				case EGTrozpoznajTwPo.Symbol:
 					if (wartosc != null && wartosc != "")
 					{
 						if (wartosc.Length > 20)
@@ -918,7 +918,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoNazwie:
+				case EGTrozpoznajTwPo.NazwaTowaru:
 					if (wartosc != null && wartosc != "")
 					{
 						wartosc = wartosc.Replace("'", "''");
@@ -949,7 +949,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoKodzieKreskowym:
+				case EGTrozpoznajTwPo.KodKreskowy:
 					if (wartosc != null && wartosc != "")
 					{
 						// Either the base barcode or any additional barcode counts as a match, but
@@ -966,7 +966,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoSymboluDostawcy:
+				case EGTrozpoznajTwPo.SymbolDostawcy:
 					if (wartosc != null && wartosc != "")
 					{
 						wartosc = wartosc.Replace("'", "''");
@@ -996,7 +996,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoOpisie:
+				case EGTrozpoznajTwPo.OpisTowaru:
 					if (wartosc != null && wartosc != "")
 					{
 						wartosc = wartosc.Replace("'", "''");
@@ -1028,7 +1028,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoAdresieWWW:
+				case EGTrozpoznajTwPo.AdresWWWtowaru:
 					if (wartosc != null && wartosc != "")
 					{
 						wartosc = wartosc.Replace("'", "''");
@@ -1060,7 +1060,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoUwagach:
+				case EGTrozpoznajTwPo.UwagiTowaru:
 					if (wartosc != null && wartosc != "")
 					{
 						wartosc = wartosc.Replace("'", "''");
@@ -1092,7 +1092,7 @@ public static class SGTHelper
 					}
 					break;
 
-				case EGTrozpoznajTwPo.gtaTrozpoznajTwPoPoluWlasnym:
+				case EGTrozpoznajTwPo.PwSTD:
 					if (wartosc != null && wartosc != "")
 					{
 						wartosc = wartosc.Replace("'", "''");
@@ -1478,7 +1478,7 @@ public static class SGTHelper
 
 		// The "no warehouse effect" setting is applied by giving the document the Sfera status
 		// Wycofany.
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -1566,7 +1566,7 @@ public static class SGTHelper
 
 		dok.Uwagi = daneDokumentu.Uwagi;
 
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -1670,7 +1670,7 @@ public static class SGTHelper
 
 		dok.NumerOryginalny = daneDokumentu.OrgNumerDokument;
 
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -1768,7 +1768,7 @@ public static class SGTHelper
 
 		dok.NumerOryginalny = daneDokumentu.OrgNumerDokument;
 
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -1879,7 +1879,7 @@ public static class SGTHelper
 
 		dok.Uwagi = daneDokumentu.Uwagi;
 
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -1961,7 +1961,7 @@ public static class SGTHelper
 		dok.PlatnoscKredytTermin = daneDokumentu.DataPlatnosci;
 		dok.PlatnoscKredytKwota = dok.WartoscBrutto;
 
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -2046,7 +2046,7 @@ public static class SGTHelper
 		dok.PlatnoscKredytTermin = daneDokumentu.Data.Value.AddDays(7);
 		dok.PlatnoscKredytKwota = dok.WartoscBrutto;
 
-		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.skutekBezMagazynu)
+		if (UstawieniaImportu.SkutekMag == EskutekMagazynowy.Wycofaj)
 		{
 			dok.StatusDokumentu = SubiektDokumentStatusEnum.gtaSubiektDokumentStatusWycofany;
 		}
@@ -2185,27 +2185,27 @@ public static class SGTHelper
 
 		switch (typDokumentu)
 		{
-			case EtypDokumentuGT.gtaTypDokumentuFakturaSprzedazy:
+			case EtypDokumentuGT.Faktura_VAT_Sprzedazy:
 				dok = dokManager.DodajFS();
 				break;
-			case EtypDokumentuGT.gtaTypDokumentuFakturaZakupu:
+			case EtypDokumentuGT.Faktura_Zakupu:
 				dok = dokManager.DodajFZ();
 				break;
-			case EtypDokumentuGT.gtaTypDokumentuZamowienieOdKlienta:
+			case EtypDokumentuGT.Zamowienie_Klienta:
 				dok = dokManager.DodajZK();
 
 				dok.Rezerwacja = UstawieniaImportu.RezerwujStany;
 				break;
-			case EtypDokumentuGT.gtaTypDokumentuParagon:
+			case EtypDokumentuGT.Paragon:
 				dok = dokManager.DodajPA();
 				break;
-			case EtypDokumentuGT.gtaTypDokumentuParagonImienny:
+			case EtypDokumentuGT.Paragon_Imienny:
 				dok = dokManager.DodajPAi();
 				break;
-			case EtypDokumentuGT.gtaTypDokumentuWydanieZewnetrzne:
+			case EtypDokumentuGT.WZ:
 				dok = dokManager.DodajWZ();
 				break;
-			case EtypDokumentuGT.gtaTypDokumentuWydanieZewnetrzneDokument:
+			case EtypDokumentuGT.WZ_VAT:
 				dok = dokManager.DodajWZv();
 				break;
 		}
@@ -2214,35 +2214,35 @@ public static class SGTHelper
 	}
 
 	/// <summary>
-	/// Same mapping keyed by the ETypDokumentu enum. This overload never sets the reservation flag
+	/// Same mapping keyed by the EtypDokumentu enum. This overload never sets the reservation flag
 	/// on ZK, unlike the other two.
 	/// </summary>
-	public static InsERT.SuDokument UtworzDokument(ETypDokumentu typDokumentu)
+	public static InsERT.SuDokument UtworzDokument(EtypDokumentu typDokumentu)
 	{
 		InsERT.SuDokumentyManager dokManager = sub.SuDokumentyManager;
 		InsERT.SuDokument dok = null;
 
-		if(typDokumentu == ETypDokumentu.Faktura_VAT_Sprzedazy)
+		if(typDokumentu == EtypDokumentu.Faktura_VAT_Sprzedazy)
 		{
 			dok = dokManager.DodajFS();
 		}
-		else if (typDokumentu == ETypDokumentu.Zamowienie_Klienta)
+		else if (typDokumentu == EtypDokumentu.Zamowienie_Klienta)
 		{
 			dok = dokManager.DodajZK();			
 		}
-		else if (typDokumentu == ETypDokumentu.Paragon)
+		else if (typDokumentu == EtypDokumentu.Paragon)
 		{
 			dok = dokManager.DodajPA();
 		}
-		else if (typDokumentu == ETypDokumentu.Paragon_Imienny)
+		else if (typDokumentu == EtypDokumentu.Paragon_Imienny)
 		{
 			dok = dokManager.DodajPAi();
 		}
-		else if (typDokumentu == ETypDokumentu.WZ)
+		else if (typDokumentu == EtypDokumentu.WZ)
 		{
 			dok = dokManager.DodajWZ();
 		}
-		else if (typDokumentu == ETypDokumentu.WZ_VAT)
+		else if (typDokumentu == EtypDokumentu.WZ_VAT)
 		{
 			dok = dokManager.DodajWZv();
 		}
