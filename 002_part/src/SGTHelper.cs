@@ -463,15 +463,13 @@ public static class SGTHelper
 				break;
 
 			case EGTrozpoznajKhPo.NIP:
-				// The names are reversed: the second variable holds the NIP with spaces and dashes
-				// removed. It is tried only after the exact form fails. This line runs before the
-				// empty check, so a null NIP throws a NullReferenceException here instead of the
-				// "empty" message.
-				string nipBezMyslinikow = preKontrahent.NIP;
-				string nipZMyslinikami = nipBezMyslinikow.Replace(" ", "").Replace("-", "");
-
 				if (preKontrahent.NIP != null && preKontrahent.NIP != "")
 				{
+					// The names are reversed: the second variable holds the NIP with spaces and dashes
+					// removed. It is tried only after the exact form fails.
+					string nipBezMyslinikow = preKontrahent.NIP;
+					string nipZMyslinikami = nipBezMyslinikow.Replace(" ", "").Replace("-", "");
+
 					if (khManager.IstniejeWg(preKontrahent.NIP, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
 					{
 						kh = khManager.WczytajKontrahentaWg(preKontrahent.NIP, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip);
@@ -681,9 +679,8 @@ public static class SGTHelper
 
 		if (WartoscUwagiNaFs != null && WartoscUwagiNaFs != "")
 		{
-			// The dates are formatted with the current culture's short date format and sent to SQL
-			// as text, so the comparison depends on the locale.
-			string sql = "SELECT dok_OdbiorcaId, dok_WartBrutto FROM dok__Dokument WHERE dok_Uwagi like '%"+ WartoscUwagiNaFs.Replace("'", "''") + "%' and dok_DataWyst >= '" + data1.ToShortDateString() + "' and dok_DataWyst <= '" + data2.ToShortDateString() + "'";
+			// The dates are sent to SQL as yyyy-MM-dd text, which reads the same under any locale.
+			string sql = "SELECT dok_OdbiorcaId, dok_WartBrutto FROM dok__Dokument WHERE dok_Uwagi like '%"+ WartoscUwagiNaFs.Replace("'", "''") + "%' and dok_DataWyst >= '" + data1.ToString("yyyy-MM-dd") + "' and dok_DataWyst <= '" + data2.ToString("yyyy-MM-dd") + "'";
 			rs.CursorLocation = CursorLocationEnum.adUseClient;
 			rs.Open(sql, subConn, ADODB.CursorTypeEnum.adOpenForwardOnly, ADODB.LockTypeEnum.adLockReadOnly, -1);
 			ileZnaleziono = 0;
@@ -2263,9 +2260,8 @@ public static class SGTHelper
 			numer_oryginalny = numer_oryginalny.Replace("'", "''");
 
 			ADODB.Recordset rs = new ADODB.Recordset();
-			// Without brackets, the type filter binds only to the LIKE branch because AND takes
-			// precedence over OR.
-			string sql = "SELECT dok_Id FROM dok__Dokument WHERE dok_NrPelnyOryg = '" + numer_oryginalny + "' or dok_NrPelnyOryg like '" + numer_oryginalny + "(%)'";
+			// The two branches are bracketed so that the type filter applies to both.
+			string sql = "SELECT dok_Id FROM dok__Dokument WHERE (dok_NrPelnyOryg = '" + numer_oryginalny + "' or dok_NrPelnyOryg like '" + numer_oryginalny + "(%)')";
 			if(typDok != null)
 			{
 				sql += " and dok_Typ = " + int.Parse(typDok);
@@ -2304,7 +2300,7 @@ public static class SGTHelper
 				uwagi = uwagi.Replace("'", "''");
 
 				ADODB.Recordset rs = new ADODB.Recordset();
-				string sql = "SELECT dok_Id FROM dok__Dokument WHERE dok_Uwagi = '" + uwagi + "' or dok_Uwagi like '%" + uwagi + "%'";
+				string sql = "SELECT dok_Id FROM dok__Dokument WHERE (dok_Uwagi = '" + uwagi + "' or dok_Uwagi like '%" + uwagi + "%')";
 				if (typDok != null)
 				{
 					sql += " and dok_Typ = " + int.Parse(typDok);

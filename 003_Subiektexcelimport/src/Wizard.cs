@@ -19,7 +19,7 @@ namespace Subiekt_excel_import
 
         readonly bool demo;
         List<Rozrachunek> rozrachunki = new List<Rozrachunek>();
-        readonly DataGridView grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells };
+        readonly DataGridView grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false };
 
         public Wizard(bool demo, string nip)
         {
@@ -35,6 +35,7 @@ namespace Subiekt_excel_import
             {
                 Importuj(rozrachunki, this.demo);
                 grid.Refresh();
+                grid.AutoResizeColumns();
             };
             FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 35 };
             panel.Controls.AddRange(new Control[] { buttonWczytaj, buttonImportuj });
@@ -98,8 +99,6 @@ namespace Subiekt_excel_import
                     lista.Add(rozrachunek);
                     try
                     {
-                        rozrachunek.DodajDatePowstania(komorki[0]);
-                        rozrachunek.DodajTerminPlatnosci(komorki[1]);
                         rozrachunek.DokumentZrodlowy = komorki[2];
                         rozrachunek.SymbolKontrahenta = (komorki[3] != "") ? komorki[3] : throw new Exception("Brak symbolu kontrahenta");
                         if (komorki[4] == "")
@@ -114,6 +113,8 @@ namespace Subiekt_excel_import
                         rozrachunek.Typ = (komorki[6] == "Należność") ? ERodzajRozrachunku.Naleznosc
                             : (komorki[6] == "Zobowiązanie") ? ERodzajRozrachunku.Zobowiazanie
                             : throw new Exception("Nieznany typ rozrachunku: " + komorki[6]);
+                        rozrachunek.DodajDatePowstania(komorki[0]);
+                        rozrachunek.DodajTerminPlatnosci(komorki[1]);
                     }
                     catch (Exception ex)
                     {
@@ -177,6 +178,7 @@ namespace Subiekt_excel_import
                 {
                     rozrachunki = Wczytaj(dialog.FileName);
                     grid.DataSource = rozrachunki;
+                    grid.AutoResizeColumns();
                 }
                 catch (Exception ex)
                 {
