@@ -20,15 +20,18 @@ public abstract class BazaTestowa
     {
         CultureInfo.CurrentCulture = new CultureInfo("pl-PL");
         Assert.Null(Wizard.Polacz(plik, "demo"));
-        Wykonaj(File.ReadAllText("example/dane.sql"));
+        Sql(File.ReadAllText("example/dane.sql"));
     }
 
-    protected void Wykonaj(string sql)
+    /// <summary>
+    /// Runs the SQL on the test's database and gives the first value it selects.
+    /// </summary>
+    protected object Sql(string sql)
     {
         using (SqliteConnection conn = new SqliteConnection("Data Source=" + plik))
         {
             conn.Open();
-            new SqliteCommand(sql, conn).ExecuteNonQuery();
+            return new SqliteCommand(sql, conn).ExecuteScalar();
         }
     }
 }
