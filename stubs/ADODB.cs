@@ -38,17 +38,17 @@ namespace ADODB
     /// </summary>
     public class Recordset
     {
-        List<Dictionary<string, object>> wiersze;
+        List<Dictionary<string, Field>> wiersze;
         int pozycja;
 
         public CursorLocationEnum CursorLocation { get; set; }
         public int State { get; private set; }
         public bool EOF => pozycja >= wiersze.Count;
-        public Dictionary<string, Field> Fields => wiersze[pozycja].ToDictionary(p => p.Key, p => new Field { Value = p.Value }, StringComparer.OrdinalIgnoreCase);
+        public Dictionary<string, Field> Fields => wiersze[pozycja];
 
         public void Open(string source, Connection activeConnection, CursorTypeEnum cursorType, LockTypeEnum lockType, int options)
         {
-            wiersze = Baza.Wiersze(activeConnection.polaczenie, source);
+            wiersze = Baza.Wiersze(activeConnection.polaczenie, source).Select(w => w.ToDictionary(p => p.Key, p => new Field { Value = p.Value }, StringComparer.OrdinalIgnoreCase)).ToList();
             pozycja = 0;
             State = 1;
         }
