@@ -20,7 +20,7 @@ public class KontrahenciTests : BazaTestowa
         Assert.Equal(id, SGTHelper.ZnajdzKontrahentaID("111-222-33-44", EGTrozpoznajKhPo.NIP));
         Assert.Equal(id, SGTHelper.ZnajdzKontrahentaID("biuro@firma.pl", EGTrozpoznajKhPo.Email));
         Assert.Equal(-1, SGTHelper.ZnajdzKontrahentaID("NIEMA", EGTrozpoznajKhPo.Symbol));
-        foreach (EGTrozpoznajKhPo klucz in new[] { EGTrozpoznajKhPo.Symbol, EGTrozpoznajKhPo.Nazwa, EGTrozpoznajKhPo.Ulica })
+        foreach (EGTrozpoznajKhPo klucz in new[] { EGTrozpoznajKhPo.Symbol, EGTrozpoznajKhPo.Nazwa, EGTrozpoznajKhPo.Ulica, EGTrozpoznajKhPo.NIP })
         {
             Assert.Equal(id, SGTHelper.ZnajdzKontrahentaID(Firma(), klucz));
             Assert.Equal(id, SGTHelper.ZnajdzKontrahenta(Firma(), klucz).Identyfikator);

@@ -95,9 +95,9 @@ public static class SGTHelper
 			case EGTrozpoznajKhPo.NIP:
 				if (preKontrahent.NIP != null && preKontrahent.NIP != "")
 				{
-					if (khManager.Istnieje(preKontrahent.NIP))
+					if (khManager.IstniejeWg(preKontrahent.NIP, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
 					{
-						kh = khManager.Wczytaj(preKontrahent.NIP);
+						kh = khManager.WczytajKontrahentaWg(preKontrahent.NIP, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip);
 					}
 				}
 				else
@@ -139,8 +139,7 @@ public static class SGTHelper
 	}
 
 	/// <summary>
-	/// Same lookup as the PreKontrahent overload, with the value passed directly. Here the NIP case
-	/// searches by the NIP field explicitly.
+	/// Same lookup as the PreKontrahent overload, with the value passed directly.
 	/// </summary>
 	public static InsERT.Kontrahent ZnajdzKontrahenta(string wartosc, EGTrozpoznajKhPo klucz)
 	{
