@@ -412,8 +412,10 @@ namespace InsERT
     {
         public int TowarId { get; internal set; }
         public decimal IloscJm { get; set; } = 1;
-        public decimal CenaNettoPrzedRabatem { get; set; }
-        public decimal CenaBruttoPrzedRabatem { get; set; }
+        // No VAT engine: net and gross are one price, the one the caller set last.
+        decimal cena;
+        public decimal CenaNettoPrzedRabatem { get => cena; set => cena = value; }
+        public decimal CenaBruttoPrzedRabatem { get => cena; set => cena = value; }
         public decimal RabatProcent { get; set; }
         public string Opis { get; set; }
         public string KodDostawy { get; set; }
@@ -426,7 +428,7 @@ namespace InsERT
         {
             get
             {
-                decimal przedRabatem = WartoscBruttoPrzedRabatem ?? WartoscNettoPrzedRabatem ?? IloscJm * ((CenaBruttoPrzedRabatem != 0) ? CenaBruttoPrzedRabatem : CenaNettoPrzedRabatem);
+                decimal przedRabatem = WartoscBruttoPrzedRabatem ?? WartoscNettoPrzedRabatem ?? IloscJm * cena;
                 return WartoscBruttoPoRabacie ?? WartoscNettoPoRabacie ?? przedRabatem * (100 - RabatProcent) / 100;
             }
         }

@@ -9,7 +9,7 @@ public class DokumentyTests : BazaTestowa
 {
     public DokumentyTests()
     {
-        Sql("INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_Cena) VALUES (1, 'TW1', 'Towar 1', 10), (2, 'TW2', 'Towar 2', 20), (3, 'TRANSPORT', 'Transport', 0), (4, 'GLOWNY', 'Usługa główna', 0)");
+        Sql("INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_Cena) VALUES (1, 'TW1', 'Towar 1', 10), (2, 'TW2', 'Towar 2', 20), (3, 'TRANSPORT', 'Transport', 15), (4, 'GLOWNY', 'Usługa główna', 0)");
         UstawieniaImportu.RozpoznajTwPo_GT = EGTrozpoznajTwPo.Symbol;
         UstawieniaImportu.SymbolTransportuSGT = "TRANSPORT";
         UstawieniaImportu.SymbolTowaru = "GLOWNY";
@@ -86,7 +86,9 @@ public class DokumentyTests : BazaTestowa
 
         dane.TransportKoszt = 0;
         Assert.Equal(24.6m, SGTHelper.PrzygotujDokumentDlaMS(EtypDokumentuGT.Paragon, dane, 2, Towary("TW1"), pozycje).WartoscBrutto);
-        Assert.Equal(new[] { 4, 3 }, TowaryPozycji(SGTHelper.PrzygotujDokumentDlaMS_NorleRia(EtypDokumentuGT.Faktura_VAT_Sprzedazy, dane, 2, Towary("TW1"), pozycje), 2));
+        InsERT.SuDokument norle = SGTHelper.PrzygotujDokumentDlaMS_NorleRia(EtypDokumentuGT.Faktura_VAT_Sprzedazy, dane, 2, Towary("TW1"), pozycje);
+        Assert.Equal(new[] { 4, 3 }, TowaryPozycji(norle, 2));
+        Assert.Equal(123m, norle.WartoscBrutto);
 
         UstawieniaImportu.SymbolTransportuSGT = "";
         Assert.StartsWith("Nie znaleziono w Subiekcie usługi/towaru podanej jako transport", Assert.Throws<SystemException>(() => SGTHelper.PrzygotujDokumentDlaMS_NorleRia(EtypDokumentuGT.Faktura_VAT_Sprzedazy, dane, 2, Towary("TW1"), pozycje)).Message);
