@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -6,7 +8,8 @@ namespace Subiekt_excel_import
 {
     /// <summary>
     /// Okno licencji: NIP i klucz sprawdza UstawieniaGlobalne.CzyWaznaLicencja; "Demo" uruchamia
-    /// wersję demonstracyjną. Zamknięcie okna kończy program.
+    /// wersję demonstracyjną, linki otwierają w przeglądarce stronę zakupu i pobierania. Zamknięcie
+    /// okna kończy program.
     /// </summary>
     public class Form1 : Form
     {
@@ -19,7 +22,7 @@ namespace Subiekt_excel_import
         public Form1()
         {
             Text = UstawieniaGlobalne.Pobierz_DaneDodatku().Nazwa + " " + UstawieniaGlobalne.Wersja;
-            ClientSize = new Size(340, 120);
+            ClientSize = new Size(340, 145);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
 
@@ -32,9 +35,26 @@ namespace Subiekt_excel_import
                 nip = "demo";
                 DialogResult = DialogResult.OK;
             };
+            LinkLabel linkKup = new LinkLabel { Text = "Kup licencję", Location = new Point(15, 118), AutoSize = true };
+            LinkLabel linkPobierz = new LinkLabel { Text = "Pobierz program", Location = new Point(120, 118), AutoSize = true };
+            linkKup.LinkClicked += (s, e) => OtworzLink(UstawieniaGlobalne.LinkKup);
+            linkPobierz.LinkClicked += (s, e) => OtworzLink(UstawieniaGlobalne.LinkPobierz);
             Controls.AddRange(new Control[] { new Label { Text = "NIP:", Location = new Point(15, 18) }, textBoxNip,
-                new Label { Text = "Klucz licencji:", Location = new Point(15, 48) }, textBoxKlucz, buttonSprawdz, buttonDemo });
+                new Label { Text = "Klucz licencji:", Location = new Point(15, 48) }, textBoxKlucz, buttonSprawdz, buttonDemo, linkKup, linkPobierz });
             AcceptButton = buttonSprawdz;
+        }
+
+        // Mono na Linuksie nie przekazuje adresu przeglądarce: tam otwiera go xdg-open.
+        static void OtworzLink(string adres)
+        {
+            try
+            {
+                Process.Start(adres);
+            }
+            catch (Win32Exception)
+            {
+                Process.Start("xdg-open", adres);
+            }
         }
 
         void SprawdzLicencje()
