@@ -230,7 +230,9 @@ namespace InsERT
             return (id == null) ? null : new Towar(conn, Baza.Wiersze(conn, "SELECT * FROM tw__Towar WHERE tw_Id = ?", id).First());
         }
 
-        public bool IstniejeWg(string kod, TowarParamWyszukEnum wg) => Baza.Id(conn, "SELECT tw_Id FROM tw__Towar WHERE tw_PodstKodKresk = ?", kod) != null;
+        public bool IstniejeWg(string kod, TowarParamWyszukEnum wg) => ZnajdzWgKodu(kod) != null;
+
+        public Towar WczytajTowarWg(string kod, TowarParamWyszukEnum wg) => WczytajTowar(ZnajdzWgKodu(kod));
 
         public Towar DodajTowar() => Nowy(1);
         public Towar DodajUsluge() => Nowy(2);
@@ -245,9 +247,14 @@ namespace InsERT
         {
             if (wartosc is string)
             {
-                return Baza.Id(conn, "SELECT tw_Id FROM tw__Towar WHERE tw_Symbol = ?", wartosc) ?? Baza.Id(conn, "SELECT tw_Id FROM tw__Towar WHERE tw_PodstKodKresk = ?", wartosc);
+                return Baza.Id(conn, "SELECT tw_Id FROM tw__Towar WHERE tw_Symbol = ?", wartosc) ?? ZnajdzWgKodu((string)wartosc);
             }
             return Baza.Id(conn, "SELECT tw_Id FROM tw__Towar WHERE tw_Id = ?", wartosc);
+        }
+
+        int? ZnajdzWgKodu(string kod)
+        {
+            return Baza.Id(conn, "SELECT tw_Id FROM tw__Towar WHERE tw_PodstKodKresk = ?", kod);
         }
     }
 

@@ -19,6 +19,8 @@ public class TowaryTests : BazaTestowa
         Assert.True(SGTHelper.DodajTowar(Sruba()));
         Sql("UPDATE tw__Towar SET tw_Pole3 = 'własne'");
         int id = SGTHelper.PobierzIdTowaru("Śruba");
+        // Another product's symbol equal to the barcode must not be found by barcode.
+        Sql("INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa) VALUES (" + (id + 1) + ", '5901234123457', 'Inny')");
 
         Assert.Equal(5, Sql("SELECT tw_IdVatSp FROM tw__Towar WHERE tw_JednMiary = 'szt' AND tw_Cena = 2.5"));
         foreach ((EGTrozpoznajTwPo klucz, string wartosc) in new[] { (EGTrozpoznajTwPo.Symbol, "TW1"), (EGTrozpoznajTwPo.NazwaTowaru, "Śruba"),

@@ -307,6 +307,7 @@ public static class SGTHelper
 			}
 			catch
 			{
+				kh.Zamknij();
 				return false;
 			}
 			
@@ -838,9 +839,9 @@ public static class SGTHelper
 			case EGTrozpoznajTwPo.KodKreskowy:
 				if (preTowar.KodKreskowy != null && preTowar.KodKreskowy != "")
 				{
-					if (twManager.Istnieje(preTowar.KodKreskowy))
+					if (twManager.IstniejeWg(preTowar.KodKreskowy, InsERT.TowarParamWyszukEnum.gtaTowarWgPodstKoduKreskowego))
 					{
-						towar = twManager.Wczytaj(preTowar.KodKreskowy);
+						towar = twManager.WczytajTowarWg(preTowar.KodKreskowy, InsERT.TowarParamWyszukEnum.gtaTowarWgPodstKoduKreskowego);
 					}
 				}
 				else
@@ -870,6 +871,7 @@ public static class SGTHelper
 
 					if (ileZnaleziono > 1)
 					{
+						towar.Zamknij();
 						throw new System.SystemException("Istnieje kilka towarów (" + ileZnaleziono + ") o takim samym symbolu dostawcy (" + symbolDostawcy + ")");
 					}
 				}
@@ -948,12 +950,15 @@ public static class SGTHelper
 				case EGTrozpoznajTwPo.KodKreskowy:
 					if (wartosc != null && wartosc != "")
 					{
-						// Either the base barcode or any additional barcode counts as a match, but
-						// the load uses the plain Wczytaj overload with that value.
-						if (twManager.IstniejeWg(wartosc, InsERT.TowarParamWyszukEnum.gtaTowarWgPodstKoduKreskowego)
-					|| twManager.IstniejeWg(wartosc, InsERT.TowarParamWyszukEnum.gtaTowarWgKoduKreskowego))
+						// Either the base barcode or any additional barcode counts as a match, and
+						// the load uses the barcode that matched.
+						if (twManager.IstniejeWg(wartosc, InsERT.TowarParamWyszukEnum.gtaTowarWgPodstKoduKreskowego))
 						{
-							towar = twManager.Wczytaj(wartosc);
+							towar = twManager.WczytajTowarWg(wartosc, InsERT.TowarParamWyszukEnum.gtaTowarWgPodstKoduKreskowego);
+						}
+						else if (twManager.IstniejeWg(wartosc, InsERT.TowarParamWyszukEnum.gtaTowarWgKoduKreskowego))
+						{
+							towar = twManager.WczytajTowarWg(wartosc, InsERT.TowarParamWyszukEnum.gtaTowarWgKoduKreskowego);
 						}
 					}
 					else
@@ -983,6 +988,7 @@ public static class SGTHelper
 
 						if (ileZnaleziono > 1)
 						{
+							towar.Zamknij();
 							throw new System.SystemException("Istnieje kilka towarów (" + ileZnaleziono + ") o takim samym symbolu dostawcy (" + wartosc + ")");
 						}
 					}
@@ -2470,6 +2476,7 @@ public static class SGTHelper
 			cmd2.Execute(out recordsAffected, ref parameters, (int)ADODB.ExecuteOptionEnum.adExecuteNoRecords);
 
 			rs.Close();
+			tw.Zamknij();
 			return true;
 		}
 		catch (Exception err)
@@ -2478,6 +2485,7 @@ public static class SGTHelper
 			{
 				rs.Close();
 			}
+			tw.Zamknij();
 			return false;
 		}
 	}
