@@ -465,10 +465,8 @@ public static class SGTHelper
 			case EGTrozpoznajKhPo.NIP:
 				if (preKontrahent.NIP != null && preKontrahent.NIP != "")
 				{
-					// The names are reversed: the second variable holds the NIP with spaces and dashes
-					// removed. It is tried only after the exact form fails.
-					string nipBezMyslinikow = preKontrahent.NIP;
-					string nipZMyslinikami = nipBezMyslinikow.Replace(" ", "").Replace("-", "");
+					// The NIP with spaces and dashes removed is tried only after the exact form fails.
+					string nipBezMyslinikow = preKontrahent.NIP.Replace(" ", "").Replace("-", "");
 
 					if (khManager.IstniejeWg(preKontrahent.NIP, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
 					{
@@ -476,9 +474,9 @@ public static class SGTHelper
 						idKontrahenta = kh.Identyfikator;
 						kh.Zamknij();
 					}
-					else if (khManager.IstniejeWg(nipZMyslinikami, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
+					else if (khManager.IstniejeWg(nipBezMyslinikow, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip))
 					{
-						kh = khManager.WczytajKontrahentaWg(nipZMyslinikami, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip);
+						kh = khManager.WczytajKontrahentaWg(nipBezMyslinikow, InsERT.KontrahentParamWyszukEnum.gtaKontrahentWgNip);
 						idKontrahenta = kh.Identyfikator;
 						kh.Zamknij();
 					}
@@ -783,7 +781,7 @@ public static class SGTHelper
 		TowaryManager twManager = sub.TowaryManager;
 		InsERT.Towar towar = null;
 
-		switch ((EGTrozpoznajTwPo)UstawieniaImportu.RozpoznajTwPo_GT)
+		switch (UstawieniaImportu.RozpoznajTwPo_GT)
 		{
 			case EGTrozpoznajTwPo.Symbol:
 				if (preTowar.Symbol != null && preTowar.Symbol != "")
@@ -1221,8 +1219,7 @@ public static class SGTHelper
 	public static Towar getTowarFromPreTowar(PreTowar preTowar)
 	{
 		TowaryManager twManager = sub.TowaryManager;
-		InsERT.Towar towar = null;
-		towar = twManager.DodajTowar();
+		InsERT.Towar towar = twManager.DodajTowar();
 
 		towar.Symbol = preTowar.Symbol;
 		towar.Nazwa = preTowar.Nazwa;
@@ -1278,7 +1275,7 @@ public static class SGTHelper
 			// list index i is position i + 1.
 			for (int i = 0; i < preTowary.Count; i++)
 			{
-				InsERT.Towar towar = ZnajdzTowar(preTowary[i], (EGTrozpoznajTwPo)UstawieniaImportu.RozpoznajTwPo_GT);
+				InsERT.Towar towar = ZnajdzTowar(preTowary[i], UstawieniaImportu.RozpoznajTwPo_GT);
 				if (towar != null)
 				{
 					dok.Pozycje.Dodaj(towar);
@@ -1396,7 +1393,7 @@ public static class SGTHelper
 
 		for (int i = 0; i < danePozycji.Count; i++)
 		{
-			InsERT.Towar tw = ZnajdzTowar(preTowary[i], (EGTrozpoznajTwPo)UstawieniaImportu.RozpoznajTwPo_GT);
+			InsERT.Towar tw = ZnajdzTowar(preTowary[i], UstawieniaImportu.RozpoznajTwPo_GT);
 			if (tw != null)
 			{
 				InsERT.SuPozycja poz = wiersze.Dodaj(tw);
@@ -1508,7 +1505,7 @@ public static class SGTHelper
 
 		for (int i = 0; i < danePozycji.Count; i++)
 		{
-			InsERT.Towar tw = ZnajdzTowar(preTowary[i], (EGTrozpoznajTwPo)UstawieniaImportu.RozpoznajTwPo_GT);
+			InsERT.Towar tw = ZnajdzTowar(preTowary[i], UstawieniaImportu.RozpoznajTwPo_GT);
 			if (tw != null)
 			{
 				InsERT.SuPozycja poz = wiersze.Dodaj(tw);
@@ -1800,7 +1797,7 @@ public static class SGTHelper
 
 		for (int i = 0; i < danePozycji.Count; i++)
 		{
-			InsERT.Towar tw = ZnajdzTowar(preTowary[i], (EGTrozpoznajTwPo)UstawieniaImportu.RozpoznajTwPo_GT);
+			InsERT.Towar tw = ZnajdzTowar(preTowary[i], UstawieniaImportu.RozpoznajTwPo_GT);
 			if (tw != null)
 			{
 				InsERT.SuPozycja poz = wiersze.Dodaj(tw);
@@ -1996,9 +1993,7 @@ public static class SGTHelper
 
 		for (int i = 0; i < pozycjeNazwy.Count(); i++)
 		{
-			InsERT.Towar tw = null;
-
-			tw = twManager.WczytajTowar(pozycjeNazwy[i]);
+			InsERT.Towar tw = twManager.WczytajTowar(pozycjeNazwy[i]);
 
 			if (tw != null)
 			{
